@@ -1,5 +1,4 @@
 using Jalsavo.DataVault.Entities.Business.Measurements;
-using Jalsavo.DataVault.Entities.Database.Tables;
 using AutoMapper;
 using System.Numerics;
 

@@ -11,7 +11,7 @@ namespace Jalsavo.AppearanceElements.Porters.Base
             var compressionLevel = exportCompressionLevel switch
             {
                 ExportCompressionLevel.Fastest => CompressionLevel.Fastest,
-                ExportCompressionLevel.Optimal => CompressionLevel.Optimal,
+                ExportCompressionLevel.Balanced => CompressionLevel.Optimal,
                 ExportCompressionLevel.SmallestSize => CompressionLevel.SmallestSize,
                 _ => CompressionLevel.NoCompression
             };

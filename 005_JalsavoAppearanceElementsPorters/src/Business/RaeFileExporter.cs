@@ -53,7 +53,7 @@ namespace Jalsavo.AppearanceElements.Porters.Business
             var dataBytes = cborObject.EncodeToBytes();
 
             // Check if the data should be compressed
-            if (options.CompressionLevel != ExportCompressionLevel.Off)
+            if (options.CompressionLevel != ExportCompressionLevel.None)
             {
                 // Compress the serialized CBOR data using GZip
                 dataBytes = await CompressionHelper.CompressGZip(dataBytes, options.CompressionLevel);
@@ -70,7 +70,7 @@ namespace Jalsavo.AppearanceElements.Porters.Business
                 Data = dataBytes,
                 DataSize = dataBytes.Length,
                 DataContainer = "cbor",
-                Compression = options.CompressionLevel != ExportCompressionLevel.Off ? "gzip" : "none",
+                Compression = options.CompressionLevel != ExportCompressionLevel.None ? "gzip" : "none",
                 HashAlgorithm = "sha256",
                 Hash = sha256Hash,
                 EncryptionAlgorithm = "none"

@@ -10,7 +10,15 @@ public enum MeasurementTypes
     Graph,
     File,
     FileReference,
-    Array
+    Array,
+    Measurement,
+    Container,
+    Image,
+    Decimal,
+    DecimalArray,
+    Tree,
+    Real,
+    Vector
 }
 
 /// <summary>

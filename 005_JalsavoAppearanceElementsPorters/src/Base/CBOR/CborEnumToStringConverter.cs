@@ -23,7 +23,7 @@ namespace Jalsavo.AppearanceElements.Porters.Base.CBOR
         {
             // A value with no named member is written as its number, which Enum.Parse also
             // accepts.
-            return CBORObject.FromString(value.ToString());
+            return CBORObject.FromObject(value.ToString());
         }
     }
 }

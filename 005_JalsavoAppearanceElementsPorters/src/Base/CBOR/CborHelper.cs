@@ -4,7 +4,7 @@ namespace Jalsavo.AppearanceElements.Porters.Base.CBOR
 {
     public static class CborHelper
     {
-        public static object ConvertToDictionary(CBORObject cbor)
+        public static object ConvertToDictionary(this CBORObject cbor)
         {
             if (cbor.IsNumber)
             {
