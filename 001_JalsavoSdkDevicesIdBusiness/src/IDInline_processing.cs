@@ -1,5 +1,4 @@
 using Jalsavo.RilNetBase.Logger;
-using Stemmer.Dl;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;

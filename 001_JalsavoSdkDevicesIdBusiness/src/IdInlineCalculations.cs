@@ -1,4 +1,3 @@
-using Jalsavo.Sdk.Devices.Id.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -59,7 +59,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                        IdInlineCalculations.Gather_ROI_Data(Combined_Image_Data, Image_Counter, currentDevice);
                        IdInlineCalculations.Gather_Transmission_Data(Combined_Image_Data, Image_Counter, currentDevice);
 
-                       IdInlineCalculations.Calculate_Waviness(Image_Counter, isFastTare: true, currentDevice);
+                       IdInlineCalculations.Calculate_Waviness(Image_Counter, tare: true, currentDevice);
 
                        // The transmission data for each image is copied by reference into the temp
                        // array, because Gather_Transmission_Data may overwrite the measurement
@@ -239,7 +239,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 IdInlineCalculations.Gather_ROI_Data(Combined_Image_Data, 0, device);
                 IdInlineCalculations.Gather_Transmission_Data(Combined_Image_Data, 0, device);
                 IdInlineCalculations.CalculateSharpnessAndHazePercentages(0, device);
-                IdInlineCalculations.Calculate_Waviness(0, isFastTare: false, device);
+                IdInlineCalculations.Calculate_Waviness(0, tare: false, device);
                 IdInlineCalculations.Calculate_Transmission_Percentages(0, device);
 
                 //Calculate Average

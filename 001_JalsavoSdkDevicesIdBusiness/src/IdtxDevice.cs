@@ -1,5 +1,4 @@
 using Jalsavo.Sdk.Devices.Business.Entities;
-using Jalsavo.Sdk.Devices.Id.Business.Repository;
 using System;
 
 namespace Jalsavo.Sdk.Devices.Id.Business

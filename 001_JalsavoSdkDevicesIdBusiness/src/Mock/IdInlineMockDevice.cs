@@ -39,7 +39,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.Mock
             await Task.Delay(2000);
         }
 
-        public override Task<(byte[] bytes, string processedMimeType)> GetImage(string sourceKey, double? exposureTimeMilliseconds)
+        public override Task<(byte[] imageData, string mediaType)> GetImage(string sourceKey, double? exposureTimeMilliseconds)
         {
             // A 1280x1024 canvas splits into 5x4 full 256-pixel blocks, so every block drawn fits
             // exactly.

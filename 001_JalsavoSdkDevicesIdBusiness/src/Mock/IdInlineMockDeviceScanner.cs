@@ -36,7 +36,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.Mock
             var mockDevice = new AvailableDevice
             {
                 Discovered = DateTime.UtcNow,
-                DeviceClass = "id-inline",
+                DeviceClass = "id-inline-mock",
                 SerialNumber = "12345"
             };
 
