@@ -6,9 +6,11 @@ using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Configuration;
 using Jalsavo.RilNetBase.Logger;
 using HeadlessElements.Base.Aspects;
-using HeadlessElements.Base.Factories;
+using HeadlessElements.Business.Mapper;
 using HeadlessElements.Business.OutputFormatters;
 using HeadlessElements.Host;
+using Microsoft.Extensions.Options;
+using Swashbuckle.AspNetCore.SwaggerGen;
 
 namespace HeadlessElements.Business.Core;
 
@@ -55,13 +57,33 @@ public static class AppLauncher
         RLog.Initialize(options);
     }
 
+    /// <summary>
+    /// Registers the controllers, API versioning, Swagger, the services and the mapper.
+    /// </summary>
+    [Log]
+    public static void ConfigureKestrel(WebApplicationBuilder builder)
+    {
+        // Image bytes are answered as they are, ahead of the JSON formatter.
+        builder.Services.AddControllers(options => options.OutputFormatters.Insert(0, new ImageOutputFormatter()));
+        builder.Services.AddApiVersioning().AddMvc().AddApiExplorer(options =>
+        {
+            options.GroupNameFormat = "'v'VVV";
+            options.SubstituteApiVersionInUrl = true;
+        });
+        builder.Services.AddTransient<IConfigureOptions<SwaggerGenOptions>, ConfigureSwaggerOptions>();
+        builder.Services.AddSwaggerGen(options => options.OperationFilter<SwaggerDefaultValues>());
+
+        ServiceRegistration.RegisterServices(builder.Services);
+        MapperRegistration.Register(builder.Services);
+    }
+
     [Log]
     public static void UseSwagger(WebApplication webApplication)
     {
         webApplication.UseSwagger();
         webApplication.UseSwaggerUI(options =>
         {
-            var descriptions = webApplication.Services.GetRequiredService<Microsoft.AspNetCore.Mvc.ApiExplorer.IApiVersionDescriptionProvider>();
+            var descriptions = webApplication.Services.GetRequiredService<Asp.Versioning.ApiExplorer.IApiVersionDescriptionProvider>();
             // Adds one documentation entry per API version group, for example
             // /swagger/v1/swagger.json.
             foreach (var description in descriptions.ApiVersionDescriptions)

@@ -90,7 +90,7 @@ public class AvailableDevicesV1Controller : ControllerBase
 
       // A missing property has its own error code, apart from a missing device, so clients can
       // tell the two 404 responses apart.
-      if (info == null) return new ApiNotFound(ErrorCodes.E3DevicePropertyNotFound, $"Device property \"{propertyName}\" for device \"{lowCaseDeviceId}\" not found.");
+      if (info == null) return new ApiNotFound(ErrorCodes.E4DevicePropertyNotFound, $"Device property \"{propertyName}\" for device \"{lowCaseDeviceId}\" not found.");
 
       var valueToReturn = info.GetValue(device);
       // The value is returned as object, so the shape of the response body depends on the

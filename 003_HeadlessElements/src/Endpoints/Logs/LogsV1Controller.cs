@@ -19,7 +19,7 @@ public class LogsV1Controller : ControllerBase
     {
         var logFile = RLog.LogFilename;
 
-        if (string.IsNullOrEmpty(logFile) || !System.IO.File.Exists(logFile))
+        if (string.IsNullOrEmpty(logFile) || !global::System.IO.File.Exists(logFile))
         {
             return NotFound("Log file not found.");
         }

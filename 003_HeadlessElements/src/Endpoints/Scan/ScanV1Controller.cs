@@ -4,7 +4,7 @@ using HeadlessElements.Business.Errors;
 using HeadlessElements.Endpoints.Scan.Satellite;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Jalsavo.SeltaVex.Helpers;
+using Jalsavo.RilNetBase.Helpers;
 using Jalsavo.Sdk.Devices.Business.Services.DevicesScan;
 using StartScanRequest = Jalsavo.Sdk.Devices.Business.Services.DevicesScan.Entities.StartScanRequest;
 
