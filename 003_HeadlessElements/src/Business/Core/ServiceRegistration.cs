@@ -1,6 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using Jalsavo.RilNetBase.Services.SystemCheck;
 using Jalsavo.RilNetBase.Services.Version;
+using Jalsavo.AppearanceElements.Porters.Business;
+using Jalsavo.Sdk.Porter;
 using Jalsavo.Sdk.Devices.Business.Services.Devices;
 using Jalsavo.Sdk.Devices.Business.Services.DevicesCommands;
 using Jalsavo.Sdk.Devices.Business.Services.DevicesScan;
@@ -22,5 +24,6 @@ public static class ServiceRegistration
         services.AddSingleton<IDevicesService, DevicesService>();
         services.AddSingleton<IDevicesScanService, DevicesScanService>();
         services.AddSingleton<IDevicesCommandsService, DevicesCommandsService>();
+        services.AddSingleton<IExporter, RaeFileExporter>();
     }
 }
