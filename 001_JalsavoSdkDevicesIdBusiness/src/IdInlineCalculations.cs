@@ -236,12 +236,12 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         // Buffer size is [2] × [3], which reads as width times height of the
                         // measurement area.
                         IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount] = new int[(int)currentDevice.Measurement_Area_Size_Data[2] * (int)currentDevice.Measurement_Area_Size_Data[3]];
-                        // The row loop ends at [3] itself rather than at [1] + [3], and each copy
-                        // is [3] long while the row stride is [2]. A failure from these bounds is
-                        // swallowed by the catch below.
-                        for (int column = (int)currentDevice.Measurement_Area_Size_Data[1]; column < (int)currentDevice.Measurement_Area_Size_Data[3]; column++)
+                        // The row loop runs from [1] to [1] + [3], and each copy is [2] long, one
+                        // row of the area. A failure from these bounds is swallowed by the catch
+                        // below.
+                        for (int column = (int)currentDevice.Measurement_Area_Size_Data[1]; column < (int)currentDevice.Measurement_Area_Size_Data[1] + (int)currentDevice.Measurement_Area_Size_Data[3]; column++)
                         {
-                            Array.Copy(inputBuffer, column * IdInlineProcessing.CameraWidth + (int)currentDevice.Measurement_Area_Size_Data[0], IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount], (int)currentDevice.Measurement_Area_Size_Data[2] * (int)rowCount, (int)currentDevice.Measurement_Area_Size_Data[3]);
+                            Array.Copy(inputBuffer, column * IdInlineProcessing.CameraWidth + (int)currentDevice.Measurement_Area_Size_Data[0], IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount], (int)currentDevice.Measurement_Area_Size_Data[2] * (int)rowCount, (int)currentDevice.Measurement_Area_Size_Data[2]);
                             rowCount++;
                         }
                     }
