@@ -1,5 +1,6 @@
 using System.Text;
 using Jalsavo.AppearanceElements.Porters.Business;
+using Jalsavo.AppearanceElements.Porters.Business.CBOR;
 using Jalsavo.DataVault.Entities.Business.Measurements;
 using Jalsavo.DataVault.Entities.Business.Meta;
 using Jalsavo.DataVault.Entities.Business.Tuples;
@@ -36,8 +37,11 @@ public class RaeFileTests
             [Measurement()], new RaeBinaryExportOptions { Language = "en", CompressionLevel = compression });
         Assert.True(Assert.Single(exportResults).Successful);
 
-        var (_, tuples) = await new RaeFileImporter().ImportMeasurementsFromByteArray(bytes);
+        var (importResults, tuples) = await new RaeFileImporter().ImportMeasurementsFromByteArray(bytes);
 
+        var imported = Assert.Single(importResults);
+        Assert.True(imported.Successful);
+        Assert.Equal("meta-1", imported.MeasurementIdentifier);
         var tuple = Assert.Single(tuples);
         Assert.Equal("meta-1", tuple.Meta.Identifier);
         Assert.Equal(MeasurementTypes.Tree, tuple.Component.Type);
@@ -62,6 +66,19 @@ public class RaeFileTests
         Assert.Equal("json", (string?)file["dataContainer"]);
         Assert.Single((JArray)file["data"]!);
         Assert.Contains("\"haze\"", json);
+    }
+
+    [Fact]
+    public void DataConverterWritesAndReadsFileReferences()
+    {
+        var converter = new MeasurementDataGenericDtoCborConverter<IMeasurementData>();
+        var reference = new FileReferenceDataGenericDto { ClassType = "FileReferenceData", Version = 1, FileIdentifier = "file-1", Filename = "scan.png", MimeType = "image/png" };
+
+        var cbor = converter.ToCBORObject(reference);
+        cbor.Add("type", nameof(FileReferenceDataGenericDto));
+
+        var read = Assert.IsType<FileReferenceDataGenericDto>(converter.FromCBORObject(cbor));
+        Assert.Equal(("file-1", "scan.png"), (read.FileIdentifier, read.Filename));
     }
 
     [Theory]

@@ -97,6 +97,7 @@ namespace Jalsavo.AppearanceElements.Porters.Business
                     var dto = GenericDictionaryConverters.FromDictionary(d, typeof(MeasurementComponentMetaTupleGenericDto)) as MeasurementComponentMetaTupleGenericDto;
                     if (dto is not null)
                         measurements.Add(dto.ToEntity());
+                    result = result with { MeasurementIdentifier = dto?.Meta?.Identifier ?? "", Successful = dto is not null };
                 }
 
                 results.Add(result);

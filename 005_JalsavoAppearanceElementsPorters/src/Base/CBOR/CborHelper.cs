@@ -10,15 +10,14 @@ namespace Jalsavo.AppearanceElements.Porters.Base.CBOR
             {
                 var number = cbor.AsNumber();
 
-                // This is checked before the integer branches, so every integer that a double
-                // holds exactly comes back as a double: 5 becomes 5.0, not an int.
-                if (number.CanFitInDouble())
+                // Floating-point values that a double holds come back as a double; CBOR integers
+                // go on to the integer branches, so 5 becomes an int, not 5.0.
+                if (number.CanFitInDouble() && cbor.Type != CBORType.Integer)
                 {
                     return cbor.AsDouble();
                 }
 
-                // Only integers too large for a double reach this point, for example 2^53 + 1,
-                // which is returned as a long.
+                // Integers come back as an int or, when too large for one, a long.
                 if (number.IsInteger())
                 {
                     if (number.CanFitInInt32())

@@ -28,6 +28,7 @@ namespace Jalsavo.AppearanceElements.Porters.Business.CBOR
             {
                 "FileBinaryDataGenericDto" => obj.ToObject<FileBinaryDataGenericDto>() as TMeasurementData,
                 "SingleMeasurementDataGenericDto" => obj.ToObject<SingleMeasurementDataGenericDto>() as TMeasurementData,
+                "FileReferenceDataGenericDto" => obj.ToObject<FileReferenceDataGenericDto>() as TMeasurementData,
 
                 _ => throw new InvalidOperationException($"Unknown class type: {type}")
             };
@@ -46,6 +47,9 @@ namespace Jalsavo.AppearanceElements.Porters.Business.CBOR
 
                 case SingleMeasurementDataGenericDto singleMeasurementDataGenericDto:
                     return CBORObject.FromObject(singleMeasurementDataGenericDto);
+
+                case FileReferenceDataGenericDto fileReferenceDataGenericDto:
+                    return CBORObject.FromObject(fileReferenceDataGenericDto);
                 // Any other implementation of IMeasurementData cannot be exported and fails here.
                 default:
                     throw new InvalidOperationException($"Unknown data type: {value.GetType().Name}");
