@@ -38,7 +38,7 @@ namespace Jalsavo.DataVault.Entities.Helpers {
 
             foreach (var selfProperty in selfProperties) {
                 var otherProperty = otherProperties.FirstOrDefault(p => p.Name == selfProperty.Name);
-                if (otherProperty != null && otherProperty.CanWrite && selfProperty.CanWrite) {
+                if (otherProperty != null && otherProperty.CanRead && selfProperty.CanWrite) {
                     var value = otherProperty.GetValue(other);
                     selfProperty.SetValue(self, value);
                 }

@@ -155,16 +155,17 @@ public static class TypeSerializationHelper
     /// <returns></returns>
     private static string CleanTypeString(string input)
     {
-        // Regular expression to match the assembly part of the assembly-qualified name
-        const string pattern = @"(\[\[.*?)(, [^,]+, Version=.+?)(, Culture=.+?)(, PublicKeyToken=.+?)?\]\]";
-        var result = Regex.Replace(input, pattern, "$1]]");
+        // Regular expression to match the assembly part of each assembly-qualified generic
+        // argument; no group reaches past the argument's closing bracket into the next argument.
+        const string pattern = @"(\[[^\[\]]*?)(, [^,\]]+, Version=[^,\]]+)(, Culture=[^,\]]+)(, PublicKeyToken=[^,\]]+)?\]";
+        var result = Regex.Replace(input, pattern, "$1]");
 
-        const string normalizePattern = @"(\[\[.*?\]\])(, \[\[.*?\]\])";
+        const string normalizePattern = @"(\[\[.*?\])\], \[(\[.*?\]\])";
         // Repeats until no pair of adjacent bracketed arguments separated by a comma remains, so
-        // multi-argument generics end up in one normalized form.
+        // "[[A]], [[B]]" ends up in the form that cleaned full names have: "[[A],[B]]".
         while (Regex.IsMatch(result, normalizePattern))
         {
-            result = Regex.Replace(result, normalizePattern, "$1$2");
+            result = Regex.Replace(result, normalizePattern, "$1,$2");
         }
 
         return result;

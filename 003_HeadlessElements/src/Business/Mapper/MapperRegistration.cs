@@ -10,6 +10,7 @@ using Jalsavo.DataVault.Entities.Base.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 
 namespace HeadlessElements.Business.Mapper;
@@ -39,16 +40,16 @@ public static class MapperRegistration
    private static void AddCustomConverters()
    {
        // Only reading is supported, and the writing direction throws. Input is "x,y", optionally
-       // quoted: "\"3,4\"" gives Point(3, 4). A fractional part throws FormatException, and a
-       // missing comma throws IndexOutOfRangeException.
+       // quoted: "\"3,4\"" gives Point(3, 4). A fractional part is rounded to the nearest integer,
+       // and a missing comma throws IndexOutOfRangeException.
        TypeSerializationHelper.AddCustomSerializationByTypeName(
       "System.Windows.Point",
       (type) => throw new NotSupportedException("Converting from System.Windows.Point is not supported"),
       (serialized) =>
       {
           var splits = serialized.Trim('"').Split(',');
-          return new Point(Convert.ToInt32(splits[0]),
-                           Convert.ToInt32(splits[1]));
+          return new Point(Convert.ToInt32(double.Parse(splits[0], CultureInfo.InvariantCulture)),
+                           Convert.ToInt32(double.Parse(splits[1], CultureInfo.InvariantCulture)));
       });
 
       TypeSerializationHelper.AddCustomSerializationByTypeName(
@@ -66,8 +67,8 @@ public static class MapperRegistration
                 })
                 .Select(pair =>
                 {
-                   return new Point(Convert.ToInt32(pair[0]),
-                                    Convert.ToInt32(pair[1]));
+                   return new Point(Convert.ToInt32(double.Parse(pair[0], CultureInfo.InvariantCulture)),
+                                    Convert.ToInt32(double.Parse(pair[1], CultureInfo.InvariantCulture)));
                 }).ToList();
          });
 
@@ -86,8 +87,8 @@ public static class MapperRegistration
              {
                 var pairString = pairStrings[i];
                 var pair = pairString.Trim('"').Split(',');
-                points[i] = new Point(Convert.ToInt32(pair[0]),
-                                 Convert.ToInt32(pair[1]));
+                points[i] = new Point(Convert.ToInt32(double.Parse(pair[0], CultureInfo.InvariantCulture)),
+                                 Convert.ToInt32(double.Parse(pair[1], CultureInfo.InvariantCulture)));
              }
 
              return points;
