@@ -30,20 +30,20 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// <summary>
         /// ID function used for the sharpness calculation
         /// </summary>
-        private static double[] _idFunction = new double[0] { };
+        [ThreadStatic] private static double[] _idFunction = new double[0] { };
         /// <summary>
         /// Index range into _idFunction set by Find_Range_of_ID_Data and read by
         /// CalculateSharpnessPercentage; the upper bound is exclusive there.
         /// </summary>
-        static int _lowerBoundIndex;
-        static int _upperBoundIndex;
+        [ThreadStatic] static int _lowerBoundIndex;
+        [ThreadStatic] static int _upperBoundIndex;
 
         /// <summary>
         /// Position of each MTF sample, rebuilt by CalculateXValues on every sharpness call. These
-        /// statics are shared by every caller, while CalculateSharpness runs inside Parallel.For,
-        /// so concurrent ROIs overwrite each other's arrays and bounds.
+        /// statics are kept per thread, because CalculateSharpness runs inside Parallel.For and
+        /// concurrent ROIs would otherwise overwrite each other's arrays and bounds.
         /// </summary>
-        private static double[] _xValues = new double[0] { };
+        [ThreadStatic] private static double[] _xValues = new double[0] { };
 
         /// <summary>
         /// Gathers Raw ROI Data
@@ -53,8 +53,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// <param name="currentDevice">contans cameara pixel size</param>
         public static void Gather_ROI_Data(int[] inputBuffer, int imageCount, IdtxDevice currentDevice)
         {
-            // Any exception is swallowed, so a bad ROI location or buffer size leaves the ROI
-            // arrays partly filled or holding the previous frame's values.
+            // Any exception is passed on to the caller, so a bad ROI location or buffer size is
+            // not mistaken for a frame's data.
             try
             {
                 // Pixel count per ROI; every rotation branch writes exactly this many values into
@@ -147,13 +147,13 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     //performs all the linear algrabraic calculations, fourier transform, etc.
                     IdInlineProcessing.ROI_ESF_data[roiCount] = MTFCalculations.Calculate_ESF(IdInlineProcessing.ROI_Raw_Data[roiCount]);
                     // Calculate_MTF rebuilds the ESF from the raw data itself rather than reusing
-                    // ROI_ESF_data. It also writes the static LSFVector and MTFVector fields while
-                    // running in parallel, so only its return value can be relied on.
+                    // ROI_ESF_data. Its LSFVector and MTFVector fields are kept per thread, so
+                    // parallel ROIs do not mix them.
                     IdInlineProcessing.ROI_MTF_data[roiCount] = MTFCalculations.Calculate_MTF(IdInlineProcessing.ROI_Raw_Data[roiCount]);
                 });
 
                 //adds the ROI MTF data to the Sharpness Data
-                IdInlineProcessing.ROI_Sharpness_Data[imageCount] = IdInlineProcessing.ROI_MTF_data;
+                IdInlineProcessing.ROI_Sharpness_Data[imageCount] = IdInlineProcessing.ROI_MTF_data.ToArray();
 
 
                 //This section of the code finds the data for the waviness
@@ -192,6 +192,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             }
             catch
             {
+                throw;
             }
         }
         /// <summary>
@@ -237,7 +238,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         // measurement area.
                         IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount] = new int[(int)currentDevice.Measurement_Area_Size_Data[2] * (int)currentDevice.Measurement_Area_Size_Data[3]];
                         // The row loop runs from [1] to [1] + [3], and each copy is [2] long, one
-                        // row of the area. A failure from these bounds is swallowed by the catch
+                        // row of the area. A failure from these bounds is passed on by the catch
                         // below.
                         for (int column = (int)currentDevice.Measurement_Area_Size_Data[1]; column < (int)currentDevice.Measurement_Area_Size_Data[1] + (int)currentDevice.Measurement_Area_Size_Data[3]; column++)
                         {
@@ -249,6 +250,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             }
             catch (Exception)
             {
+                throw;
             }
             // end of gathering transmission percentage data
         }
@@ -259,7 +261,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// <param name="calibrationData">Calibration data</param>
         private static double CalculateSharpness(double[] inputData, double[] calibrationData, IdtxDevice currentDevice)
         {
-            // Shared static buffer that every parallel sharpness call replaces. A worked value: an
+            // Per-thread static buffer that every sharpness call replaces. A worked value: an
             // input of 0.4 against a calibration of 0.8 gives an id value of 0.5.
             _idFunction = new double[inputData.Length];
 
@@ -517,11 +519,13 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         }
                     }
 
+                    // A raw id above every applicable point keeps the last one as its crossing.
+                    index = lengthOfApplicableCorrectionPoints - 1;
                     //this loop take the raw id and subtracts the correction percentages 
                     for (int i = 0; i < lengthOfApplicableCorrectionPoints; i++)
                     {
                         // Finds the first correction point whose second value is above the raw id.
-                        // If there is none, index stays 0.
+                        // If there is none, index stays at the last applicable point.
                         correctionPointIds[i] = IdInlineProcessing.ROI_Raw_ID_Percentages[imageCount][roiCount] - device.ASTM_Correction_Points[i][1];
                         if (correctionPointIds[i] < 0)
                         {
@@ -541,8 +545,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     }
                     else if (index == 0)
                     {
-                        // A crossing at 0, or no crossing at all, falls back to the first two
-                        // points, which extrapolates from them.
+                        // A crossing at 0 falls back to the first two points, which extrapolates
+                        // from them.
                         index2 = index + 1;
                     }
                     else if (index == correctionPointIds.Length - 1)
@@ -658,10 +662,11 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// </summary>
         public static void Find_Range_of_ID_Data()
         {
-            // Lower bound is the first sample above 5. Upper bound is one before the first sample
-            // above 10.
+            // Lower bound is the first sample above 5. Upper bound is the first sample above 10,
+            // which the summing loop excludes.
             bool found_lower_bound = false;
-            // If no sample exceeds 5 or 10, the bounds keep their values from the previous call.
+            // If no sample exceeds 5 or 10, the bounds keep their values from the previous call on
+            // this thread.
             for (int i = 0; i < _xValues.Length; i++)
             {
                 if ((_xValues[i] > 5) && !found_lower_bound)
@@ -671,9 +676,9 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 }
                 if ((_xValues[i] > 10) && found_lower_bound)
                 {
-                    // Because the summing loop excludes _upperBoundIndex, the last sample below 10
-                    // is left out as well.
-                    _upperBoundIndex = i - 1;
+                    // The summing loop excludes _upperBoundIndex, so the last sample up to 10 is
+                    // the last one summed.
+                    _upperBoundIndex = i;
                     break;
                 }
             }

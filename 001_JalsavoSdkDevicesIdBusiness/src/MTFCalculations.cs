@@ -10,11 +10,11 @@ namespace Jalsavo.Sdk.Devices.Id.Business
     {
 
         /// <summary>
-        /// Static fields shared by all callers, so concurrent Calculate_MTF calls overwrite each
+        /// Static fields kept per thread, so concurrent Calculate_MTF calls do not overwrite each
         /// other's values.
         /// </summary>
-        private static double[] LSFVector;
-        private static double[] MTFVector;
+        [ThreadStatic] private static double[] LSFVector;
+        [ThreadStatic] private static double[] MTFVector;
 
         /// <summary>
         /// Reshapes row-major ROI pixels into a height × width matrix. Input_Data must hold at

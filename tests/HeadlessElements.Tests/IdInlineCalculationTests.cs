@@ -197,4 +197,107 @@ public class IdInlineCalculationTests : IDisposable
         Assert.Equal(2, IdInlineCalculations.StdDev(IdInlineProcessing.ROI_PosMax_data[0]), 10);
         Assert.Equal(10, IdInlineProcessing.ROI_Waviness_Measurment_Data[0][0], 10);
     }
+
+    // Two 10 × 2 frames, the MTF test's rows (steps at columns 3 and 4) and one with both steps at column 6.
+    private static readonly int[][] Frames =
+    [
+        [0, 0, 0, 100, 100, 100, 100, 100, 100, 100, 0, 0, 0, 0, 100, 100, 100, 100, 100, 100],
+        [0, 0, 0, 0, 0, 0, 100, 100, 100, 100, 0, 0, 0, 0, 0, 0, 100, 100, 100, 100],
+    ];
+
+    private static IdtxDevice OneRoiOverTheFrame(int imageCount)
+    {
+        IdInlineProcessing.CameraWidth = 10;
+        IdInlineProcessing.ROI_Width = 10;
+        IdInlineProcessing.ROI_Height = 2;
+        IdInlineProcessing.Sample_Size = 8;
+        IdInlineProcessing.Number_Of_ID_ROIs = 1;
+        IdInlineProcessing.ROI_Raw_Data = new int[1][];
+        IdInlineProcessing.ROI_ESF_data = new double[1][,];
+        IdInlineProcessing.ROI_MTF_data = new double[1][];
+        IdInlineProcessing.ROI_Sharpness_Data = new double[imageCount][][];
+        return new IdtxDevice { ROI_Locations = [[0, 0, 1]] };
+    }
+
+    [Fact]
+    public void EachGatheredImageKeepsItsOwnMtf()
+    {
+        var device = OneRoiOverTheFrame(2);
+
+        IdInlineCalculations.Gather_ROI_Data(Frames[0], 0, device);
+        IdInlineCalculations.Gather_ROI_Data(Frames[1], 1, device);
+
+        Assert.Equal(MTFCalculations.Calculate_MTF(Frames[0]), IdInlineProcessing.ROI_Sharpness_Data[0][0]);
+        Assert.Equal(MTFCalculations.Calculate_MTF(Frames[1]), IdInlineProcessing.ROI_Sharpness_Data[1][0]);
+    }
+
+    [Fact]
+    public void GatheringRoisOutsideTheFrameFails()
+    {
+        // The ID ROI starts on the frame's second and last row; the measurement area's second row is past the frame.
+        var device = OneRoiOverTheFrame(1);
+        device.ROI_Locations = [[0, 1, 1]];
+        device.Measurement_Area_Size_Data = [0, 1, 4, 2];
+        IdInlineProcessing.Number_Of_Trans_ROIs = 1;
+        IdInlineProcessing.ROI_Transmittance_Measurment_Data = new int[1][][];
+
+        Assert.Throws<AggregateException>(() => IdInlineCalculations.Gather_ROI_Data(Frames[0], 0, device));
+        Assert.Throws<AggregateException>(() => IdInlineCalculations.Gather_Transmission_Data(Frames[0], 0, device));
+    }
+
+    // ROIs of one 60-pixel row whose beam bands give the raw id 100 - 100 × (dual - single) / (dual + single),
+    // with a sharpness tare of 1 and MTF samples 40 px/mm / (length - 1) apart.
+    private static IdtxDevice SharpnessAndHaze(double[][] mtf, (double Dual, double Single) beams, double[][]? correctionPoints = null)
+    {
+        IdInlineProcessing.Number_Of_ID_ROIs = mtf.Length;
+        IdInlineProcessing.ROI_Height = 1;
+        IdInlineProcessing.ROI_Width = 60;
+        IdInlineProcessing.ROI_ESF_data = Enumerable.Repeat(Beams(beams)[0], mtf.Length).ToArray();
+        IdInlineProcessing.ROI_Haze_Tare_data = Enumerable.Repeat(1.0, mtf.Length).ToArray();
+        IdInlineProcessing.ROI_Sharpness_Data = [mtf];
+        IdInlineProcessing.ROI_Sharpness_Tare_Data = mtf.Select(roi => Enumerable.Repeat(1.0, roi.Length).ToArray()).ToArray();
+        IdInlineProcessing.ROI_Sharpness_Percentages = new double[1][];
+        IdInlineProcessing.ROI_Haze_Percentages = new double[1][];
+        IdInlineProcessing.ROI_Raw_ID_Percentages = new double[1][];
+        return new IdtxDevice { Pixels_Per_mm = 40, ASTM_Correction_Points = correctionPoints ?? [[0, 0], [100, 100]] };
+    }
+
+    [Fact]
+    public void SharpnessAveragesTheIdFunctionOverTheSamplesAboveFiveUpToTen()
+    {
+        // 21 samples 2 apart: 6, 8 and 10 are in range, with id values 0.2, 0.2 and 0.8, so 100 - 100 × 0.4.
+        double[] mtf = [1, 1, 1, 0.8, 0.8, 0.2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1];
+        var device = SharpnessAndHaze([mtf], (50, 50));
+
+        IdInlineCalculations.CalculateSharpnessAndHazePercentages(0, device);
+
+        Assert.Equal(60, IdInlineProcessing.ROI_Sharpness_Percentages[0][0], 10);
+    }
+
+    [Fact]
+    public void SharpnessOfRoisComputedTogetherIsEachRoisOwn()
+    {
+        // 32 ROIs of 4001 samples computed in parallel, 20 times; ROI r has the id value r / 100 everywhere, so its sharpness is 100 - r.
+        var mtf = Enumerable.Range(0, 32).Select(roi => Enumerable.Repeat(1 - roi / 100.0, 4001).ToArray()).ToArray();
+        var device = SharpnessAndHaze(mtf, (50, 50));
+
+        for (int run = 0; run < 20; run++)
+        {
+            IdInlineCalculations.CalculateSharpnessAndHazePercentages(0, device);
+
+            Assert.Equal(Enumerable.Range(0, 32).Select(roi => 100.0 - roi), IdInlineProcessing.ROI_Sharpness_Percentages[0].Select(value => Math.Round(value, 9)));
+        }
+    }
+
+    [Fact]
+    public void AstmCorrectionAboveTheLastPointExtrapolatesFromTheLastTwo()
+    {
+        // Beam ratio 0.1 gives the raw id 90, above the last point's 60; the last two points have slope 1: 50 + 30.
+        var device = SharpnessAndHaze([[1, 1]], (55, 45), [[0, 0], [10, 20], [30, 40], [50, 60]]);
+
+        IdInlineCalculations.CalculateSharpnessAndHazePercentages(0, device);
+
+        Assert.Equal(90, IdInlineProcessing.ROI_Raw_ID_Percentages[0][0], 10);
+        Assert.Equal(80, IdInlineProcessing.ROI_Haze_Percentages[0][0], 10);
+    }
 }
