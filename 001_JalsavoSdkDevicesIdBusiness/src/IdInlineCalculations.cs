@@ -693,7 +693,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         public static double[] CalculateXValues(double[] vector, string plot, IdtxDevice currentDevice)
         {
 
-            // Rebuilds the shared _xValues, which Find_Range_of_ID_Data reads afterwards.
+            // Rebuilds this thread's _xValues, which Find_Range_of_ID_Data reads afterwards.
             int length = vector.Length;
 
             _xValues = new double[length];
