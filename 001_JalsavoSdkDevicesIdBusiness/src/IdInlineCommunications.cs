@@ -36,11 +36,12 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         {
             try
             {
+                DeviceList.Clear();
                 var devices = Stemmer.Cvb.DeviceFactory.Discover();
                 foreach (var currentDevice in devices)
                 {
-                    // Only devices whose model property equals "FILTER" are kept. Calling this
-                    // again appends to the list without clearing it, so duplicates are possible.
+                    // Only devices whose model property equals "FILTER" are kept. The list is
+                    // cleared first, so it holds the cameras of this discovery only.
                     if (currentDevice[Stemmer.Cvb.Driver.DiscoveryProperties.DeviceModel] == "FILTER")
                     {
                         DeviceList.Add(currentDevice);
@@ -61,8 +62,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// Opens the given camera Index, from the previously populated DeviceList
         /// </summary>
         /// <param name="cameraIndex">Index on the list of discovered cameras via DiscoverCameras()</param>
-        /// <returns>void</returns>
-        public static async void Open_Camera(int cameraIndex)
+        /// <returns>a task that completes once the camera is open and streaming, or faults with the failure</returns>
+        public static async Task Open_Camera(int cameraIndex)
         {
             await Task.Run(async () =>
             {
@@ -239,11 +240,11 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             lock (_imageGrabLockObject)
             {
                 int retryCount = 10; // the level of retries to attempt before declaring capture failure
-                // Wait three frame periods before timing out. At 50 fps that is (1000 / 50) * 3 =
-                // 60 ms. The division is done in double and then truncated to whole milliseconds.
-                TimeSpan exposureTime = new TimeSpan(0, 0, 0, 0, (int)((1000 / _cameraFrameRate.Value) * 3)); // has to be at least frame rate x 3 to ensure detection of incoming frame.
                 try
                 {
+                    // Wait three frame periods before timing out. At 50 fps that is (1000 / 50) * 3 =
+                    // 60 ms. The division is done in double and then truncated to whole milliseconds.
+                    TimeSpan exposureTime = new TimeSpan(0, 0, 0, 0, (int)((1000 / _cameraFrameRate.Value) * 3)); // has to be at least frame rate x 3 to ensure detection of incoming frame.
                     StreamImage image;
                     WaitStatus status;
 

@@ -74,7 +74,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         /// </summary>
         /// <param name="Input_Values"></param>
         /// <param name="device"></param>
-        public static void Set_Linearisation_Values(IList<LinearisationPoint> Input_Values, IdtxDevice device)
+        /// <returns>bool indicating success; false when a value does not parse or fewer than ten points are given</returns>
+        public static bool Set_Linearisation_Values(IList<LinearisationPoint> Input_Values, IdtxDevice device)
         {
             try
             {
@@ -86,8 +87,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     device.ASTM_Correction_Points[i] = new double[2];
                 }
 
-                // Input_Values must hold at least 10 entries. With fewer, the indexer throws, the
-                // catch swallows it, and only the earlier points are set.
+                // Input_Values must hold at least 10 entries. With fewer, the indexer throws, only
+                // the earlier points are set, and false is returned.
                 for (int i = 0; i < 10; i++) // we support only 10 possible correction values ( 7x haze poins, 3x transmission points)
                 {
                     // "-.-" marks an unset point. A pair is stored only when both values are
@@ -98,8 +99,12 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         device.ASTM_Correction_Points[i] = [double.Parse(Input_Values[i].ASTM_Value), double.Parse(Input_Values[i].Raw_ID_Value)];
                     }
                 }
+                return true;
             }
-            catch { }
+            catch
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -143,14 +143,13 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                                // that long or the indexing below fails.
                                IdInlineProcessing.ROI_Waviness_Tare_Data[ROI_Count] = new double[IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter][ROI_Count].Length];
                            }
+                           // The first image has no predecessor, so only images 1..n-1
+                           // contribute a difference of standard deviations; that gives
+                           // numberOfImages - 1 terms per ROI.
+                           if (Image_Counter != 0)
+                               averageDataHolder[ROI_Count] += Abs(IdInlineCalculations.StdDev(IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter][ROI_Count]) - IdInlineCalculations.StdDev(IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter - 1][ROI_Count]));
                            for (int index = 0; index < IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter][ROI_Count].Length; index++)
                            {
-                               // The first image has no predecessor, so only images 1..n-1
-                               // contribute a difference of standard deviations; that gives
-                               // numberOfImages - 1 terms per element.
-                               if (Image_Counter != 0)
-                                   averageDataHolder[ROI_Count] += Abs(IdInlineCalculations.StdDev(IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter][ROI_Count]) - IdInlineCalculations.StdDev(IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter - 1][ROI_Count]));
-
                                IdInlineProcessing.ROI_Waviness_Tare_Data[ROI_Count][index] += IdInlineProcessing.ROI_Waviness_Temp_Data[Image_Counter][ROI_Count][index];
                            }
                        }
@@ -160,14 +159,12 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                    {
                        for (int index = 0; index < IdInlineProcessing.ROI_Waviness_Tare_Data[ROI_Count].Length; index++)
                        {
-                           // The divisor is applied once per element of the waviness array, so the
-                           // offset is divided by (numberOfImages - 1) repeatedly rather than
-                           // once; with 3 images and 4 elements it ends up divided by 2^4 = 16.
-                           // With numberOfImages of 1 the divisor is zero and the offset becomes
-                           // NaN or infinity.
-                           averageDataHolder[ROI_Count] /= numberOfImages - 1;
                            IdInlineProcessing.ROI_Waviness_Tare_Data[ROI_Count][index] /= numberOfImages;
                        }
+                       // The offset is the mean of the numberOfImages - 1 differences, divided
+                       // once per ROI. With numberOfImages of 1 the divisor is zero and the offset
+                       // becomes NaN.
+                       averageDataHolder[ROI_Count] /= numberOfImages - 1;
                        IdInlineProcessing.ROI_Waviness_Tare_Offset[ROI_Count] = averageDataHolder[ROI_Count];
                    }
                });

@@ -301,8 +301,10 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     {
                         // At 800 or above the 10-bit image is treated as near saturation, where a
                         // proportional step would be unreliable. The time is therefore cut
-                        // tenfold, clamped at Camera_Minimum, and the settle count restarts.
-                        if (White_Value >= 800)
+                        // tenfold, clamped at Camera_Minimum, and the settle count restarts. Once
+                        // the time sits at Camera_Minimum no further cut is tried, so an image
+                        // still saturated there lets the loop settle.
+                        if (White_Value >= 800 && IdInlineProcessing.Camera_Integration_Time != Camera_Minimum.ToString())
                         {
                             IdInlineProcessing.Camera_Integration_Time = Math.Round(double.Parse(IdInlineProcessing.Camera_Integration_Time) / 10).ToString();
                             if (int.Parse(IdInlineProcessing.Camera_Integration_Time) <= Camera_Minimum)
@@ -371,9 +373,14 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     {
                         if (White_Value < 700 - Tolerance || White_Value > 700 + Tolerance)
                         {
+                            // The settle count restarts only when the whole microseconds set on the
+                            // camera change. A time that no longer moves (it rounds to itself, or
+                            // stays at the largest int for an image too dark to reach the target)
+                            // lets the loop settle.
+                            double Previouse_Integration_Time = Current_Integration_Time;
                             Current_Integration_Time = Math.Round((700.0 / White_Value) * Current_Integration_Time, 0, MidpointRounding.AwayFromZero);
                             IdInlineCommunications.Set_Integration_Time(((int)Current_Integration_Time).ToString());
-                            Images_Compared = Images_Compared_Max;
+                            if ((int)Current_Integration_Time != (int)Previouse_Integration_Time) Images_Compared = Images_Compared_Max;
                         }
                     }
                     else if (IdInlineProcessing.CameraBitsPerPixel == 12)

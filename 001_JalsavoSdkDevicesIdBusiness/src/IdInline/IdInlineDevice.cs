@@ -20,14 +20,14 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
         {
         }
 
-        public override Task<bool> Connect()
+        public override async Task<bool> Connect()
         {
             Console.WriteLine("IdInlineDevice.Connect()");
 
-            IdInlineCommunications.Open_Camera(0);
+            await IdInlineCommunications.Open_Camera(0);
             // The serial is read from DeviceList[0], so discovery must have filled the list first.
-            // An empty list throws here. The entry must be the same camera that Open_Camera(0)
-            // opened.
+            // An empty list has already thrown from Open_Camera(0). The entry must be the same
+            // camera that Open_Camera(0) opened.
             IdtxDevice config = new IdtxDevice() { Serial_Number = ((DiscoveryInformation)IdInlineCommunications.DeviceList[0])[(DiscoveryProperties)DPROPID.Identifier].ToString(), Device_Type = "IdInline" };
 
             IdInlineCommunications.DeviceConfiguration = config;
@@ -38,7 +38,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
 
             RLog.Info($"Instrument Serial Number: {config.Serial_Number}");
 
-            return Task.FromResult(true);
+            return true;
         }
 
         public override Task<bool> Disconnect()
