@@ -2,8 +2,8 @@ namespace HeadlessElements.Tests;
 
 /// <summary>
 /// A frame file for the camera stand-in: 2048 × 1536 little-endian 16-bit pixels at a level that
-/// lets the auto exposure settle. It is made once per run and kept, because the library keeps the
-/// cameras it discovered for the whole process.
+/// lets the auto exposure settle. It is made once per run and kept, because a camera discovered on
+/// it reads it again when it is opened.
 /// </summary>
 internal static class CameraFrame
 {

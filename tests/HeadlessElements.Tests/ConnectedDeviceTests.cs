@@ -94,7 +94,7 @@ public class ConnectedDeviceTests(ServiceFixture service)
         CameraFrame.Plug();
         var device = $"/v1/devices/id-inline-{CameraFrame.Serial}";
         (await Connect("id-inline", $"id-inline-{CameraFrame.Serial}")).EnsureSuccessStatusCode();
-        Assert.True(SpinWait.SpinUntil(() => IdInlineCommunications.CameraOpen, 5000));
+        Assert.True(IdInlineCommunications.CameraOpen);
 
         var response = await Trigger(device, "tare", 0);
 

@@ -58,7 +58,7 @@ public class DeviceServiceTests
         var deviceId = $"id-inline-{CameraFrame.Serial}".ToLowerInvariant();
         Assert.Contains(deviceId, scan.FoundDevices);
         Assert.IsType<IdInlineDevice>(await _devices.ConnectDevice(deviceId));
-        Assert.True(SpinWait.SpinUntil(() => IdInlineCommunications.CameraOpen, 5000));
+        Assert.True(IdInlineCommunications.CameraOpen);
         await _devices.ShutdownService();
         Assert.Null(_devices.GetConnectedDevice(deviceId));
     }
