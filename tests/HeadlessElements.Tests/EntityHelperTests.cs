@@ -12,16 +12,16 @@ namespace HeadlessElements.Tests;
 public class EntityHelperTests(ServiceFixture service)
 {
     [Fact]
-    public void GenericTypesThatDifferInTheirSecondArgumentKeepTheirOwnSerializers()
+    public async Task GenericTypesThatDifferInTheirSecondArgumentKeepTheirOwnSerializers()
     {
         TypeSerializationHelper.AddCustomSerialization<Tuple<Guid, sbyte>>(_ => "sbyte", _ => "sbyte");
         TypeSerializationHelper.AddCustomSerialization<Tuple<Guid, byte>>(_ => "byte", _ => "byte");
 
         Assert.Equal("byte", TypeSerializationHelper.SerializeValue(Tuple.Create(Guid.Empty, (byte)1), new JsonSerializerSettings()));
         // A stored type name with its arguments written apart comes to the same short name.
-        var lookup = Task.Run(() => TypeSerializationHelper.DeserializeValue("1", "System.Tuple`2[[System.Guid]], [[System.SByte]]"));
-        Assert.True(lookup.Wait(TimeSpan.FromSeconds(10)), "the type name is never normalized");
-        Assert.Equal("sbyte", lookup.Result);
+        // On a thread of its own, so a normalization that never ends fails by the timeout.
+        var lookup = Task.Factory.StartNew(() => TypeSerializationHelper.DeserializeValue("1", "System.Tuple`2[[System.Guid]], [[System.SByte]]"), TaskCreationOptions.LongRunning);
+        Assert.Equal("sbyte", await lookup.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]
