@@ -48,7 +48,7 @@ public class DevicesService : IDevicesService
 
         try
         {
-            var device = (ConnectedDevice)Activator.CreateInstance(_deviceClasses[available.DeviceClass], (ILifecycle)this)!;
+            var device = (ConnectedDevice)Activator.CreateInstance(_deviceClasses[available.DeviceClass], this)!;
             device.Identifier = available.Identifier;
             device.DeviceClass = available.DeviceClass;
             device.SerialNumber = available.SerialNumber;

@@ -27,7 +27,7 @@ public class DevicesScanService(IDevicesService devicesService) : IDevicesScanSe
 
     public async Task<ActiveDeviceScan> StartScan(StartScanRequest request)
     {
-        var scanner = (DeviceScanner)Activator.CreateInstance(_scannerClasses[request.DeviceClass], (ILifecycle)this)!;
+        var scanner = (DeviceScanner)Activator.CreateInstance(_scannerClasses[request.DeviceClass], this)!;
         var scan = new ActiveDeviceScan
         {
             Identifier = Guid.NewGuid().ToString(),
