@@ -1,13 +1,12 @@
 using PeterO.Cbor;
 using Jalsavo.AppearanceElements.Porters.Base;
-using Jalsavo.AppearanceElements.Porters.Base. CBOR;
+using Jalsavo.AppearanceElements.Porters.Base.CBOR;
 using Jalsavo.AppearanceElements.Porters.Business.Entities;
 using Jalsavo.DataVault.Entities.Business.Tuples;
 using Jalsavo.DataVault.Entities.Converters;
 using Jalsavo.Sdk.Porter;
 using Jalsavo.Sdk.Porter.Business;
 using System.Buffers;
-using RaeBinaryFile = Jalsavo.AppearanceElements.Porters.Business.Entities.RaeBinaryFile;
 
 namespace Jalsavo.AppearanceElements.Porters.Business
 {
