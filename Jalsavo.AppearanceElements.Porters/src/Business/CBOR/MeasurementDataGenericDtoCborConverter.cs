@@ -24,7 +24,7 @@ namespace Jalsavo.AppearanceElements.Porters.Business.CBOR
 
             // A recognised DTO that is not a TMeasurementData comes back as null through "as"
             // rather than throwing.
-            var result = type switch
+            return type switch
             {
                 "FileBinaryDataGenericDto" => obj.ToObject<FileBinaryDataGenericDto>() as TMeasurementData,
                 "SingleMeasurementDataGenericDto" => obj.ToObject<SingleMeasurementDataGenericDto>() as TMeasurementData,
@@ -32,8 +32,6 @@ namespace Jalsavo.AppearanceElements.Porters.Business.CBOR
 
                 _ => throw new InvalidOperationException($"Unknown class type: {type}")
             };
-
-            return result;
         }
 
         public CBORObject ToCBORObject(TMeasurementData value)
