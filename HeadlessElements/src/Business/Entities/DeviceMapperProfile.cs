@@ -9,8 +9,8 @@ public class DeviceMapperProfile : Profile
         // The available-device map includes this one through IncludeBase, so these member settings
         // also apply to AvailableDeviceV1Dto.
         CreateMap<Jalsavo.Sdk.Devices.Business.Entities.Device, DeviceV1Dto>()
-        .ForMember(entity => entity.Identifier, member => member.MapFrom(dto => dto.Identifier))
-        .ForMember(entity => entity.DeviceClass, member => member.MapFrom(dto => dto.DeviceClass))
-        .ForMember(entity => entity.SerialNumber, member => member.MapFrom(dto => dto.SerialNumber));
+        .ForMember(dto => dto.Identifier, member => member.MapFrom(entity => entity.Identifier))
+        .ForMember(dto => dto.DeviceClass, member => member.MapFrom(entity => entity.DeviceClass))
+        .ForMember(dto => dto.SerialNumber, member => member.MapFrom(entity => entity.SerialNumber));
     }
 }

@@ -14,10 +14,10 @@ public class DeviceScanMapperProfile : Profile
                 member => { member.MapFrom(dto => dto.SerialNumberFilter); });
 
         CreateMap<ScanFilter, ScanFilterV1Dto>()
-            .ForMember(entity => entity.DeviceClass,
-                member => { member.MapFrom(dto => dto.DeviceClass); })
-            .ForMember(entity => entity.SerialNumberFilter,
-                member => { member.MapFrom(dto => dto.SerialNumberFilter); });
+            .ForMember(dto => dto.DeviceClass,
+                member => { member.MapFrom(entity => entity.DeviceClass); })
+            .ForMember(dto => dto.SerialNumberFilter,
+                member => { member.MapFrom(entity => entity.SerialNumberFilter); });
 
         // Status goes out as the enum member's name, so renaming a member changes the API
         // response. FoundDevices is copied into a new array when mapped, so later additions to the
