@@ -17,7 +17,7 @@ namespace HeadlessElements.Business.Core;
 public static class AppLauncher
 {
     [Log]
-    public static void Launch(string[] p, ConfigurationManager configuration)
+    public static void Launch(string[] args, ConfigurationManager configuration)
     {
         // Fixes number and date formatting to en-US whatever the host's regional settings are.
         CultureInfo.CurrentCulture = new CultureInfo("en-US");

@@ -44,7 +44,7 @@ public static class MapperRegistration
        // and a missing comma throws IndexOutOfRangeException.
        TypeSerializationHelper.AddCustomSerializationByTypeName(
       "System.Windows.Point",
-      (type) => throw new NotSupportedException("Converting from System.Windows.Point is not supported"),
+      (value) => throw new NotSupportedException("Converting from System.Windows.Point is not supported"),
       (serialized) =>
       {
           var splits = serialized.Trim('"').Split(',');
@@ -54,7 +54,7 @@ public static class MapperRegistration
 
       TypeSerializationHelper.AddCustomSerializationByTypeName(
          "System.Collections.Generic.List`1[[System.Windows.Point]]",
-         (type) => throw new NotSupportedException("Converting from System.Collections.Generic.List`1[[System.Windows.Point]] is not supported"),
+         (value) => throw new NotSupportedException("Converting from System.Collections.Generic.List`1[[System.Windows.Point]] is not supported"),
          (serialized) =>
          {
              // Input is a JSON array of pair strings, such as ["1,2","3,4"], which gives two
@@ -74,7 +74,7 @@ public static class MapperRegistration
 
       TypeSerializationHelper.AddCustomSerializationByTypeName(
       "System.Windows.Point[]",
-         (type) => throw new NotSupportedException("Converting from System.Windows.Point[] is not supported"),
+         (value) => throw new NotSupportedException("Converting from System.Windows.Point[] is not supported"),
          (serialized) =>
          {
              // Same format as the list converter. A JSON null gives an empty array instead of

@@ -34,10 +34,10 @@ public class LifecycleV1Controller : ControllerBase
     public async Task<ActionResult> InitializeServices(ServiceSettingsV1Dto settings)
     {
         // Both services get the same mapped settings object.
-        var dto = this.Mapper.Map<Jalsavo.Sdk.Devices.Business.Entities.ServiceSettings>(settings);
+        var serviceSettings = this.Mapper.Map<Jalsavo.Sdk.Devices.Business.Entities.ServiceSettings>(settings);
         // The devices service starts first. If it throws, the scan service is never initialized.
-        await this.DevicesService.InitializeService(dto);
-        await this.ScanService.InitializeService(dto);
+        await this.DevicesService.InitializeService(serviceSettings);
+        await this.ScanService.InitializeService(serviceSettings);
 
         return Ok("Initialization complete.");
     }

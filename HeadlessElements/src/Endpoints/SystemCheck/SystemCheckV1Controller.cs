@@ -14,12 +14,12 @@ namespace HeadlessElements.Endpoints.SystemCheck;
 [Route("v{version:apiVersion}/system")]
 public class SystemCheckV1Controller : ControllerBase
 {
-    private readonly ISystemCheckService _systemCheckV1Service;
+    private readonly ISystemCheckService _systemCheckService;
     private readonly IMapper _mapper;
     
     public SystemCheckV1Controller(ISystemCheckService systemCheckService, IMapper mapper)
     {
-        _systemCheckV1Service = systemCheckService;
+        _systemCheckService = systemCheckService;
         _mapper = mapper;
     }
 
@@ -41,24 +41,24 @@ public class SystemCheckV1Controller : ControllerBase
     {
         // Each request builds a new run, and checks are added before RunChecks. A check added
         // after RunChecks would not be included.
-        var systemCheckRun = _systemCheckV1Service.SpawnSystemCheckRun();
-        _systemCheckV1Service.AddCheck(systemCheckRun, typeof(UsbControllerVersion3AvailableCheck),
+        var systemCheckRun = _systemCheckService.SpawnSystemCheckRun();
+        _systemCheckService.AddCheck(systemCheckRun, typeof(UsbControllerVersion3AvailableCheck),
             options: null, title: "USB Controller Version 3");
         // The threshold is passed as the string "8" under the key "minimum". How it is read and
         // its unit are decided by MinimumMemoryCheck.
-        _systemCheckV1Service.AddCheck(systemCheckRun, typeof(MinimumMemoryCheck),
+        _systemCheckService.AddCheck(systemCheckRun, typeof(MinimumMemoryCheck),
             options: new SystemCheckOptions { Options = { { "minimum", "8" } } },
             title: "Minimum Memory");
         // ErrorIsWarning is set only for free memory, so low free memory is reported differently
         // from the other two checks.
-        _systemCheckV1Service.AddCheck(systemCheckRun, typeof(FreeMemoryCheck), options: new SystemCheckOptions
+        _systemCheckService.AddCheck(systemCheckRun, typeof(FreeMemoryCheck), options: new SystemCheckOptions
         {
             Options = { { "minimum", "2" } },
             ErrorIsWarning = true
         }, title: "Free Memory");
         // The run is mapped only after all checks have finished, so Passed and the results are
         // complete.
-        await _systemCheckV1Service.RunChecks(systemCheckRun);
+        await _systemCheckService.RunChecks(systemCheckRun);
         var dto = _mapper.Map<SystemCheckRunDtoV1>(systemCheckRun);
         return Ok(dto);
     }
