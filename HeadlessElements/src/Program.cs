@@ -12,7 +12,7 @@ internal class Program
         AppLauncher.Launch(args, builder.Configuration);
         RLog.Info("Initializing " + AppService.ProductName + "...");
         builder.Host.UseRLog(makeSuffix: false);
-        AppLauncher.ConfigureKestrel(builder);
+        AppLauncher.ConfigureServices(builder);
         
         var app = builder.Build();
         var appService = app.Services.GetRequiredService<IAppService>();

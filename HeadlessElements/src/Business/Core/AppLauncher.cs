@@ -61,7 +61,7 @@ public static class AppLauncher
     /// Registers the controllers, API versioning, Swagger, the services and the mapper.
     /// </summary>
     [Log]
-    public static void ConfigureKestrel(WebApplicationBuilder builder)
+    public static void ConfigureServices(WebApplicationBuilder builder)
     {
         // Image bytes are answered as they are, ahead of the JSON formatter.
         builder.Services.AddControllers(options => options.OutputFormatters.Insert(0, new ImageOutputFormatter()));
