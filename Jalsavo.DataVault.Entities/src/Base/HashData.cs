@@ -1,7 +1,3 @@
-using Jalsavo.DataVault.Entities.Business.Measurements;
-using AutoMapper;
-using System.Numerics;
-
 namespace Jalsavo.DataVault.Entities.Base;
 /// <summary>
 /// A hash string together with the algorithm that produced it.

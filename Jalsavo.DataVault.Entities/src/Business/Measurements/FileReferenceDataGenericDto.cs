@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Jalsavo.DataVault.Entities.Base;
-using System.Diagnostics.CodeAnalysis;
 
 namespace Jalsavo.DataVault.Entities.Business.Measurements;
 

@@ -1,5 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
-
 namespace Jalsavo.DataVault.Entities.Business.Measurements;
 
 /// <summary>
