@@ -43,8 +43,8 @@ public static class GenericDictionaryConverters {
                 dictionary[propertyName] = propertyValue;
             } else {
                 switch (propertyValue) {
-                    case Enum _enum: {
-                        dictionary[propertyName] = _enum.ToString().ToLowerCamelCase();
+                    case Enum enumValue: {
+                        dictionary[propertyName] = enumValue.ToString().ToLowerCamelCase();
                         break;
                     }
                     // Without the string guard, strings would be walked as lists. Each element is
@@ -53,8 +53,8 @@ public static class GenericDictionaryConverters {
                         var resultList = new List<object?>();
 
                         foreach (var element in elements) {
-                            if (element is IList morphedList) {
-                                resultList.Add(morphedList.Cast<object?>().Select(ToDictionaryFromObject).ToList());
+                            if (element is IList nestedList) {
+                                resultList.Add(nestedList.Cast<object?>().Select(ToDictionaryFromObject).ToList());
                             } else {
                                 resultList.Add(ToDictionaryFromObject(element));
                             }
@@ -123,10 +123,10 @@ public static class GenericDictionaryConverters {
 
         // The measurement type is set before the property loop. A "type" string that does not
         // parse makes Enum.Parse throw.
-        if (result is MeasurementComponentGenericDto measurementDeltaDto && dict.TryGetValue("type", out var typeObj) && typeObj is string typeString) {
+        if (result is MeasurementComponentGenericDto componentDto && dict.TryGetValue("type", out var typeObj) && typeObj is string typeString) {
             var typeParse = Enum.Parse(typeof(MeasurementTypes), typeString.ToUpperCamelCase());
             if (typeParse is MeasurementTypes measurementType) {
-                measurementDeltaDto.Type = measurementType;
+                componentDto.Type = measurementType;
             }
         }
 
