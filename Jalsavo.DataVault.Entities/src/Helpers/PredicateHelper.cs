@@ -12,14 +12,12 @@ namespace Jalsavo.DataVault.Entities.Helpers {
             // Keeps the original parameter name so the rewritten lambda reads the same.
             var parameter = Expression.Parameter(typeof(TDto), expression.Parameters[0].Name!);
             var body = new ReplaceVisitor(expression.Parameters[0], parameter).Visit(expression.Body);
-            var lambda = Expression.Lambda<Func<TDto, bool>>(body!, parameter);
-            return lambda;
+            return Expression.Lambda<Func<TDto, bool>>(body!, parameter);
         }
         public static Expression<Func<TDto, object>> ConvertObjectExpression<TEntity, TDto>(Expression<Func<TEntity, object>> expression) {
             var parameter = Expression.Parameter(typeof(TDto), expression.Parameters[0].Name!);
             var body = new ReplaceVisitor(expression.Parameters[0], parameter).Visit(expression.Body);
-            var lambda = Expression.Lambda<Func<TDto, object>>(body!, parameter);
-            return lambda;
+            return Expression.Lambda<Func<TDto, object>>(body!, parameter);
         }
 
         private class ReplaceVisitor : ExpressionVisitor {
