@@ -66,7 +66,7 @@ public static class GenericDtoConverters {
 
     #endregion
 
-    #region HashMeta
+    #region HashData
 
     public static HashDataGenericDto? ToGenericDto(this HashData hashData)
         => _mapper.Map<HashData, HashDataGenericDto>(hashData);
