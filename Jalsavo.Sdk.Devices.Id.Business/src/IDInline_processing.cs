@@ -1,8 +1,4 @@
-using Jalsavo.RilNetBase.Logger;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Windows;
-using static System.Math;
 
 namespace Jalsavo.Sdk.Devices.Id.Business
 {

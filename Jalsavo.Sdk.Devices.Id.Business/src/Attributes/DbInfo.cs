@@ -1,5 +1,3 @@
-using static System.Formats.Asn1.AsnWriter;
-
 namespace Jalsavo.Sdk.Devices.Id.Business.Attributes
 {
     /// <summary>
