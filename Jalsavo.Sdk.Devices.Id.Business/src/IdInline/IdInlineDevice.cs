@@ -1,6 +1,5 @@
 using Jalsavo.DataVault.Entities.Business.Measurements;
 using Jalsavo.Sdk.Devices.Business.Entities;
-using Jalsavo.Sdk.Devices.Id.Business.Attributes;
 using Stemmer.Cvb.Driver;
 using System;
 using System.Collections.Generic;
@@ -28,7 +27,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
             // The serial is read from DeviceList[0], so discovery must have filled the list first.
             // An empty list has already thrown from Open_Camera(0). The entry must be the same
             // camera that Open_Camera(0) opened.
-            IdtxDevice config = new IdtxDevice() { Serial_Number = ((DiscoveryInformation)IdInlineCommunications.DeviceList[0])[(DiscoveryProperties)DPROPID.Identifier].ToString(), Device_Type = "IdInline" };
+            IdtxDevice config = new IdtxDevice() { Serial_Number = ((DiscoveryInformation)IdInlineCommunications.DeviceList[0])[DiscoveryProperties.DeviceSerialNumber].ToString(), Device_Type = "IdInline" };
 
             IdInlineCommunications.DeviceConfiguration = config;
 

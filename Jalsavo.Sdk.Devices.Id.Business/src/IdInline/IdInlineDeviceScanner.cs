@@ -1,6 +1,5 @@
 using Jalsavo.Sdk.Devices.Business.Entities;
 using Jalsavo.Sdk.Devices.Business.Services.DevicesScan.Entities;
-using Jalsavo.Sdk.Devices.Id.Business.Attributes;
 using Stemmer.Cvb.Driver;
 using System;
 using System.Threading.Tasks;
@@ -65,7 +64,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
                         Discovered = DateTime.UtcNow,
                         DeviceClass = "id-inline",
 
-                        SerialNumber = connection[(DiscoveryProperties)DPROPID.Identifier]
+                        SerialNumber = connection[DiscoveryProperties.DeviceSerialNumber]
                     };
 
                     DeviceFound?.Invoke(this, _availableDevice);
