@@ -242,7 +242,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         // below.
                         for (int column = (int)currentDevice.Measurement_Area_Size_Data[1]; column < (int)currentDevice.Measurement_Area_Size_Data[1] + (int)currentDevice.Measurement_Area_Size_Data[3]; column++)
                         {
-                            Array.Copy(inputBuffer, column * IdInlineProcessing.CameraWidth + (int)currentDevice.Measurement_Area_Size_Data[0], IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount], (int)currentDevice.Measurement_Area_Size_Data[2] * (int)rowCount, (int)currentDevice.Measurement_Area_Size_Data[2]);
+                            Array.Copy(inputBuffer, column * IdInlineProcessing.CameraWidth + (int)currentDevice.Measurement_Area_Size_Data[0], IdInlineProcessing.ROI_Transmittance_Measurment_Data[imageCount][roiCount], (int)currentDevice.Measurement_Area_Size_Data[2] * rowCount, (int)currentDevice.Measurement_Area_Size_Data[2]);
                             rowCount++;
                         }
                     }
@@ -648,11 +648,10 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             //Compute the Average
             double mean = values.Sum() / values.Count();
             //Perform the Sum of (value-avg)_2_2      
-            var sum = values.Cast<double>().Select(value => (value - mean) * (value - mean));
+            var sum = values.Select(value => (value - mean) * (value - mean));
             //Put it all together      
-            double a = sum.Sum();
             // Population deviation, divided by n rather than n − 1. An empty sequence gives NaN.
-            return Math.Sqrt((a) / values.Count());
+            return Math.Sqrt(sum.Sum() / values.Count());
         }
 
 

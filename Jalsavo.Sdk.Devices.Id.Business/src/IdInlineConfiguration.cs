@@ -49,13 +49,11 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     device.Measurement_Area_Size_Data = new double[4];
                     
                 }
-                var _id_device_23S1 = device;
-                
                 // The crop array is shared by reference with the device, not copied.
-                IdInlineProcessing.Image_Crop_Offsets = _id_device_23S1.Image_Crop_Data;
-                Pixels_Per_mm = _id_device_23S1.Pixels_Per_mm;
+                IdInlineProcessing.Image_Crop_Offsets = device.Image_Crop_Data;
+                Pixels_Per_mm = device.Pixels_Per_mm;
 
-                IdInlineProcessing.Camera_Integration_Time = _id_device_23S1.Integration_Time.ToString();
+                IdInlineProcessing.Camera_Integration_Time = device.Integration_Time.ToString();
 
                 // these values are based on pixels per mm set, if pixels per mm is amened post this call, these will need updaed accomodingly
                 IdInlineProcessing.Trans_ROI_Size = (int)(4 * Pixels_Per_mm) - IdInlineProcessing.Trans_ROI_Size_Mod;

@@ -184,10 +184,6 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 Components = new()
             };
 
-            var result = measurementResult;
-
-            var temp = delay;
-
             double[] individualAverage = new double[5] { 0, 0, 0, 0, 0 };
             double[] averagesHorizontal = new double[4] { 0, 0, 0, 0 };
             double[] averagesVertical = new double[4] { 0, 0, 0, 0 };
@@ -457,7 +453,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 Vert_ROI_Counter = 0;
                 Horz_ROI_Counter = 0;
             }
-            return result;
+            return measurementResult;
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
 
                     // Shifts the position toward the heavier side. Example: f = 3 and g = 1 at
                     // position 50 give 49.5.
-                    double myPosMax = (double)maxPosition - ((f - g) / (f + g));
+                    double myPosMax = maxPosition - ((f - g) / (f + g));
 
                     // A zero sum f + g gives infinity or NaN, and in that case the integer peak is
                     // used instead.

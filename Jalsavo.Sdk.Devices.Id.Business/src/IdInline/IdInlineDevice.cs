@@ -52,7 +52,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
         public override async Task ExecuteCommand(string commandKey, IEnumerable<DeviceCommandParameter>? parameters = null)
         {
             // A null parameter list is logged as empty, so logging never throws on null.
-            Console.WriteLine("IdInlineDevice.Command " + commandKey + ", " + string.Join(", ", (parameters ?? Array.Empty<DeviceCommandParameter>()).Select(parameter => (object)parameter.Value)));
+            Console.WriteLine("IdInlineDevice.Command " + commandKey + ", " + string.Join(", ", (parameters ?? Array.Empty<DeviceCommandParameter>()).Select(parameter => parameter.Value)));
 
             // The command is only logged. The fixed 2000 ms delay is the whole execution.
             await Task.Delay(2000);
@@ -76,7 +76,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
 
         public override async Task<MeasurementComponent> ExecuteMeasurement(string measurementKey, IEnumerable<DeviceCommandParameter>? parameters = null)
         {
-            Console.WriteLine("IdInlineDevice.ExecuteMeasurement " + measurementKey + ", " + string.Join(", ", (parameters ?? Array.Empty<DeviceCommandParameter>()).Select(parameter => (object)parameter.Value)));
+            Console.WriteLine("IdInlineDevice.ExecuteMeasurement " + measurementKey + ", " + string.Join(", ", (parameters ?? Array.Empty<DeviceCommandParameter>()).Select(parameter => parameter.Value)));
 
             switch (measurementKey)
             {
