@@ -57,7 +57,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
 
                 // these values are based on pixels per mm set, if pixels per mm is amened post this call, these will need updaed accomodingly
                 IdInlineProcessing.Trans_ROI_Size = (int)(4 * Pixels_Per_mm) - IdInlineProcessing.Trans_ROI_Size_Mod;
-                IdInlineProcessing.ROI_Height = (int)(2 * Pixels_Per_mm);
+                IdInlineProcessing.ROI_Height = (int)(IdInlineProcessing.ROI_Height_Modifier * Pixels_Per_mm);
 
                 return true;
             } catch

@@ -62,7 +62,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business.IdInline
                     _availableDevice = new AvailableDevice()
                     {
                         Discovered = DateTime.UtcNow,
-                        DeviceClass = "id-inline",
+                        DeviceClass = Constants.IdInlineDeviceClass,
 
                         SerialNumber = connection[DiscoveryProperties.DeviceSerialNumber]
                     };
