@@ -422,7 +422,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
         {
             // Sums _idFunction over the half-open range from the lower bound to the upper bound.
             double finalVal = 0;
-            double figureOutCraz;
+            double sharpnessPercentage;
 
             //presents the resulting data as a percentage
             for (int i = _lowerBoundIndex; i < _upperBoundIndex; i++)
@@ -431,16 +431,16 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             }
             // Example: a mean id value of 0.3 gives 70. Equal bounds divide by zero, which gives
             // NaN and passes the range check below.
-            figureOutCraz = 100 - 100 * (finalVal / (_upperBoundIndex - _lowerBoundIndex));
+            sharpnessPercentage = 100 - 100 * (finalVal / (_upperBoundIndex - _lowerBoundIndex));
 
             // Values outside the range 0 to 101 are reported as 0, not clamped, so 0 can mean
             // either no sharpness or a failed calculation.
-            if (figureOutCraz > 101 || figureOutCraz < 0)
+            if (sharpnessPercentage > 101 || sharpnessPercentage < 0)
             {
-                figureOutCraz = 0;
+                sharpnessPercentage = 0;
             }
             //returns the final value
-            return figureOutCraz;
+            return sharpnessPercentage;
         }
 
         /// <summary>
@@ -648,10 +648,10 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             //Compute the Average
             double mean = values.Sum() / values.Count();
             //Perform the Sum of (value-avg)_2_2      
-            var sum = values.Select(value => (value - mean) * (value - mean));
+            var squaredDeviations = values.Select(value => (value - mean) * (value - mean));
             //Put it all together      
             // Population deviation, divided by n rather than n − 1. An empty sequence gives NaN.
-            return Math.Sqrt(sum.Sum() / values.Count());
+            return Math.Sqrt(squaredDeviations.Sum() / values.Count());
         }
 
 

@@ -244,7 +244,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 {
                     // Wait three frame periods before timing out. At 50 fps that is (1000 / 50) * 3 =
                     // 60 ms. The division is done in double and then truncated to whole milliseconds.
-                    TimeSpan exposureTime = new TimeSpan(0, 0, 0, 0, (int)((1000 / _cameraFrameRate.Value) * 3)); // has to be at least frame rate x 3 to ensure detection of incoming frame.
+                    TimeSpan frameTimeout = new TimeSpan(0, 0, 0, 0, (int)((1000 / _cameraFrameRate.Value) * 3)); // has to be at least frame rate x 3 to ensure detection of incoming frame.
                     StreamImage image;
                     WaitStatus status;
 
@@ -253,7 +253,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     while (retryCount >= 0)
                     {
                         _cameraTrigger?.Execute();
-                        image = _activeCameraStream.WaitFor(exposureTime, out status);
+                        image = _activeCameraStream.WaitFor(frameTimeout, out status);
 
                         if (status == WaitStatus.Ok)
                         {

@@ -633,14 +633,14 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                             // rather than a grid line.
                             if (Return_Data.Y_Derivitives[Index] > Max_Edge_Value * 0.1)
                             {
-                                int val = 1;
+                                int runLength = 1;
                                 Distance = 0;
                                 // Y derivatives mark horizontal lines, so the run is walked along
                                 // the row in steps of one index. The starting pixel is counted by
-                                // both walks, so val overcounts slightly.
+                                // both walks, so runLength overcounts slightly.
                                 while (Return_Data.Y_Derivitives[Index - Distance] > Max_Edge_Value * 0.1)
                                 {
-                                    val++;
+                                    runLength++;
                                     Distance++;
                                     if (!((Index - Distance) > 0))
                                     {
@@ -650,14 +650,14 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                                 Distance = 0;
                                 while (Return_Data.Y_Derivitives[Index + Distance] > Max_Edge_Value * 0.1)
                                 {
-                                    val++;
+                                    runLength++;
                                     Distance++;
                                     if (!((Index + Distance) < Return_Data.Y_Derivitives.Count()))
                                     {
                                         break;
                                     }
                                 }
-                                if (val < CameraWidth / 5)
+                                if (runLength < CameraWidth / 5)
                                 {
                                     Y_To_Small_Indexs.Add(Index);
                                 }
@@ -676,13 +676,13 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                         {
                             if (Return_Data.X_Derivitives[Index] > XMax_Edge_Value * 0.1)
                             {
-                                int val = 1;
+                                int runLength = 1;
                                 XDistance = 0;
                                 // X derivatives mark vertical lines, so the run is walked down the
                                 // column using a stride of one derivative row (CameraWidth − 2).
                                 while (Return_Data.X_Derivitives[Index - (XDistance * (CameraWidth - 2))] > XMax_Edge_Value * 0.1)
                                 {
-                                    val++;
+                                    runLength++;
                                     XDistance++;
                                     if (!(Index - XDistance * (CameraWidth - 2) > 0))
                                     {
@@ -692,14 +692,14 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                                 XDistance = 0;
                                 while (Return_Data.X_Derivitives[Index + (XDistance * (CameraWidth - 2))] > XMax_Edge_Value * 0.1)
                                 {
-                                    val++;
+                                    runLength++;
                                     XDistance++;
                                     if (!((Index + XDistance * (CameraWidth - 2)) < Return_Data.X_Derivitives.Count()))
                                     {
                                         break;
                                     }
                                 }
-                                if (val < CameraWidth / 5)
+                                if (runLength < CameraWidth / 5)
                                 {
                                     X_To_Small_Indexs.Add(Index);
                                 }
@@ -953,9 +953,9 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                 // out reversed and shifted by CameraBitsPerPixel.
                 for (int i = 0; i < Return_Data.X_Derivitives.Count; i++)
                 {
-                    byte[] arr = BitConverter.GetBytes(Return_Data.X_Derivitives[i] + Return_Data.Y_Derivitives[i]);
-                    Return_Data.Derivitives.Add(arr[0]);
-                    Return_Data.Derivitives.Add(arr[1]);
+                    byte[] sumBytes = BitConverter.GetBytes(Return_Data.X_Derivitives[i] + Return_Data.Y_Derivitives[i]);
+                    Return_Data.Derivitives.Add(sumBytes[0]);
+                    Return_Data.Derivitives.Add(sumBytes[1]);
                 }
                 Return_Data.Derivitives = Convert_To_16BitPerPixel(Return_Data.Derivitives.ToArray()).ToList();
                 Return_Data.Success = true;

@@ -73,11 +73,11 @@ namespace Jalsavo.Sdk.Devices.Id.Business
 
             // Row-wise forward differences, with the last column left at 0.
             double[,] Final_Data = new double[IdInlineProcessing.ROI_Height, IdInlineProcessing.ROI_Width];
-            for (int threadCounter = 0; threadCounter < IdInlineProcessing.ROI_Height; threadCounter++)
+            for (int rowCounter = 0; rowCounter < IdInlineProcessing.ROI_Height; rowCounter++)
             {
                 for (int columnCounter = 0; columnCounter < IdInlineProcessing.ROI_Width - 1; columnCounter++)
                 {
-                    Final_Data[threadCounter, columnCounter] = (Input_Data[threadCounter, columnCounter + 1]) - Input_Data[threadCounter, columnCounter];
+                    Final_Data[rowCounter, columnCounter] = (Input_Data[rowCounter, columnCounter + 1]) - Input_Data[rowCounter, columnCounter];
                 }
             }
 
@@ -86,7 +86,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
             double[] posmax = new double[IdInlineProcessing.ROI_Height];
             try
             {
-                for (int threadCounter = 0; threadCounter < IdInlineProcessing.ROI_Height; threadCounter++)
+                for (int rowCounter = 0; rowCounter < IdInlineProcessing.ROI_Height; rowCounter++)
                 {
                     //algorithm simply finds the maximum slope "position" in a single calculation ( does not suppord multiple values)
                     int maxPosition = 1;
@@ -94,7 +94,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     {
                         // Using ≤ makes the last of several equal maxima win. maxPosition stores
                         // the column plus 1.
-                        if (Final_Data[threadCounter, maxPosition - 1] < Final_Data[threadCounter, columnCounter] || Final_Data[threadCounter, maxPosition - 1] == Final_Data[threadCounter, columnCounter])
+                        if (Final_Data[rowCounter, maxPosition - 1] < Final_Data[rowCounter, columnCounter] || Final_Data[rowCounter, maxPosition - 1] == Final_Data[rowCounter, columnCounter])
                         {
                             maxPosition = columnCounter + 1;
                         }
@@ -119,7 +119,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     double f = 0;
                     for (int columnCounter = maxPosition - 20; columnCounter < maxPosition; columnCounter++)
                     {
-                        f = f + Final_Data[threadCounter, columnCounter];
+                        f = f + Final_Data[rowCounter, columnCounter];
                     }
                     f /= size;
                     //calculates the second half of the weighted average
@@ -128,7 +128,7 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     // Same sum over the 20 columns from the peak onward.
                     for (int columnCounter = maxPosition; columnCounter < (maxPosition + 20); columnCounter++)
                     {
-                        g = g + Final_Data[threadCounter, columnCounter];
+                        g = g + Final_Data[rowCounter, columnCounter];
                     }
                     g /= size;
 
@@ -140,8 +140,8 @@ namespace Jalsavo.Sdk.Devices.Id.Business
                     // A zero sum f + g gives infinity or NaN, and in that case the integer peak is
                     // used instead.
                     if (double.IsInfinity(myPosMax) || double.IsNaN(myPosMax))
-                        posmax[threadCounter] = maxPosition;
-                    else posmax[threadCounter] = myPosMax;
+                        posmax[rowCounter] = maxPosition;
+                    else posmax[rowCounter] = myPosMax;
                 }
 
 
